@@ -1,16 +1,11 @@
 using CalnoRen.Data;
 using CalnoRen.DataFiles;
 using CalnoRen.Devices;
-using CalnoRen.Methods;
-using CalnoRen.Techniques;
-using CalnoRen.Windows;
 using System;
 using System.IO;
 using System.Text;
 using System.Threading.Tasks;
 using Windows.Storage;
-using Windows.Storage.Pickers;
-using Windows.Storage.Pickers.Provider;
 
 namespace CalnoRen.Core.UniversalWindows
 {

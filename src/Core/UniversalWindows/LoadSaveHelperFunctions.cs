@@ -8,7 +8,7 @@ using Windows.Storage.Streams;
 
 namespace CalnoRen.Core.UniversalWindows
 {
-    public class LoadSaveHelperFunctions
+    public partial class LoadSaveHelperFunctions
     {
         public LoadSaveHelperFunctions() { }
 
