@@ -46,6 +46,15 @@ namespace Tests
         }
 
         [Fact]
+        public async Task SavingAMethodOverALongerFileLeavesNoTail()
+        {
+            Method method = await LoadSaveHelperFunctions.LoadMethod(await NewFile("a.method", MethodText));
+            StorageFile longer = await NewFile("b.method", MethodText + "E_END=0.5\n");
+            await LoadSaveHelperFunctions.SaveMethod(method, longer);
+            Assert.Equal(MethodText, File.ReadAllText(longer.Path));
+        }
+
+        [Fact]
         public async Task SavesAMeasurementAsUtf16WithoutMark()
         {
             SessionManager session = await LoadSaveHelperFunctions.LoadSessionFile(await NewFile("a.session", SessionText));

@@ -55,6 +55,7 @@ namespace CalnoRen.Core.UniversalWindows
         {
             using (var stream = await storageFile.OpenAsync(FileAccessMode.ReadWrite))
             {
+                stream.Size = 0;
                 using (var memStream = new MemoryStream())
                 {
                     using (var writer = new StreamWriter(memStream))
@@ -116,6 +117,7 @@ namespace CalnoRen.Core.UniversalWindows
         {
             using (var stream = await storageFile.OpenAsync(FileAccessMode.ReadWrite))
             {
+                stream.Size = 0;
                 using (var memStream = new MemoryStream())
                 {
                     using (var writer = new StreamWriter(memStream))
