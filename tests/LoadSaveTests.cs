@@ -67,7 +67,7 @@ namespace Tests
         public async Task SessionsSaveAsTheyLoaded()
         {
             SessionManager session = await LoadSaveHelperFunctions.LoadSessionFile(await NewFile("a.session", SessionText));
-            StorageFile saved = await NewFile("b.session", string.Empty);
+            StorageFile saved = await NewFile("b.session", SessionText + SessionText);
             await LoadSaveHelperFunctions.SaveSessionFile(session, saved);
             Assert.Equal(2, session.Measurements.Count);
             Assert.Equal(SessionText, File.ReadAllText(saved.Path));

@@ -35,6 +35,7 @@ namespace CalnoRen.Core.UniversalWindows.Comm.Devices
         readonly int Baud;
 
         private IAsyncAction currentReadLoop;
+        private Exception readError;
         private string stringbuffer = string.Empty;
         private readonly object bufferLock = new object();
 
@@ -87,6 +88,7 @@ namespace CalnoRen.Core.UniversalWindows.Comm.Devices
             dataWriterObject = new DataWriter(SerialPort.OutputStream);
 
             await Task.Delay(100);
+            readError = null;
             currentReadLoop = ThreadPool.RunAsync(WaitForTask, WorkItemPriority.High);
         }
 
@@ -115,7 +117,14 @@ namespace CalnoRen.Core.UniversalWindows.Comm.Devices
                     uint bytesread = await dataReaderObject.LoadAsync(512);
                     receivedstring = dataReaderObject.ReadString(bytesread);
                 }
-                catch (Exception) { } // timeout exception when no data is available
+                catch (TimeoutException) { } // timeout exception when no data is available
+                catch (Exception e)
+                {
+                    // The device is gone: end the loop and let ReadAsync report it.
+                    if (action.Status != AsyncStatus.Canceled)
+                        readError = e;
+                    return;
+                }
 
                 if (action.Status == AsyncStatus.Canceled)
                     return;
@@ -160,6 +169,8 @@ namespace CalnoRen.Core.UniversalWindows.Comm.Devices
                 if (str.Length == 0)
                     await Task.Delay(5);
             }
+            if (str.Length == 0 && readError != null)
+                throw new IOException(readError.Message, readError);
 
             return str;
         }
