@@ -31,10 +31,10 @@ namespace CalnoRen.Core.UniversalWindows
                     {
                         // A single LoadAsync call asks for the full size. An empty file loads zero
                         // bytes, and the parser gets an empty stream.
-                        uint numBytesLoaded = await dataReader.LoadAsync((uint)size);
+                        await dataReader.LoadAsync((uint)size);
                         // Sized by what was actually loaded, so a 2048-byte file gives a 2048-byte
                         // array.
-                        byte[] bytes = new byte[(int)dataReader.UnconsumedBufferLength];
+                        byte[] bytes = new byte[dataReader.UnconsumedBufferLength];
                         dataReader.ReadBytes(bytes);
 
                         using (var reader = new StreamReader(new MemoryStream(bytes) { Position = 0 }))
@@ -94,8 +94,8 @@ namespace CalnoRen.Core.UniversalWindows
                 {
                     using (var dataReader = new Windows.Storage.Streams.DataReader(inputStream))
                     {
-                        uint numBytesLoaded = await dataReader.LoadAsync((uint)size);
-                        byte[] bytes = new byte[(int)dataReader.UnconsumedBufferLength];
+                        await dataReader.LoadAsync((uint)size);
+                        byte[] bytes = new byte[dataReader.UnconsumedBufferLength];
                         dataReader.ReadBytes(bytes);
 
                         using (var reader = new StreamReader(new MemoryStream(bytes) { Position = 0 }))

@@ -65,9 +65,7 @@ namespace CalnoRen.Core.UniversalWindows.Comm.Devices
 
         public override async Task OpenAsync(int baudrate)
         {
-            SerialDevice? serialDevice = await SerialDevice.FromIdAsync(comPortAdress);
-
-            SerialPort = serialDevice;
+            SerialPort = await SerialDevice.FromIdAsync(comPortAdress);
             if (SerialPort == null)
                 throw new IOException("Serial device not found");
 
